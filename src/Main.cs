@@ -3121,9 +3121,9 @@ namespace ExampleScript
                     break;
 
                 case "spin":
-                    float f = Native.Function.Call<float>(Hash.GET_ENTITY_HEADING);
+                    float f = Native.Function.Call<float>(Hash.GET_ENTITY_HEADING, Game.Player.Character.Handle);
                     f++;
-                    Native.Function.Call(Hash.SET_ENTITY_HEADING, f, 1.0f);
+                    Native.Function.Call(Hash.SET_ENTITY_HEADING, Game.Player.Character.Handle, f);
                     break;
                 case "reload":
                     if (Game.Player.Character.Weapons.Current != null)
