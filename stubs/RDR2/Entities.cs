@@ -93,7 +93,7 @@ namespace RDR2
         public bool IsPlayer => this == Game.Player.Character;
         public bool IsHuman => !World.IsAnimalModel(ModelHash);
         public RelationshipGroup RelationshipGroup { get; } = new RelationshipGroup();
-        public WeaponCollection Weapons { get; }
+        public WeaponCollection Weapons { get; internal set; }
         public Tasks Task { get; }
 
         /// <summary>

@@ -79,7 +79,8 @@ namespace RDR2.Native
             { Hash.GET_AMMO_IN_CLIP, a => { Weapon w = WeaponAt(a, 2); if (w != null) Marshal.WriteInt32((IntPtr)a[1], w.AmmoInClip); return w != null; } },
             { Hash.REMOVE_AMMO_IN_CLIP, a => { Weapon w = (EntityAt(a) as Ped)?.Weapons.Current; if (w != null) w.Ammo = System.Math.Max(0, w.Ammo - Convert.ToInt32(a[2])); return null; } },
             { Hash.RESURRECT_PED, a => EntityAt(a).Health = EntityAt(a).MaxHealth },
-            { Hash.SET_PLAYER_MODEL, a => Game.Player.Character.ModelHash = Convert.ToUInt32(a[1]) }
+            // As in the game, the player in a new model carries none of the old one's weapons.
+            { Hash.SET_PLAYER_MODEL, a => { Game.Player.Character.ModelHash = Convert.ToUInt32(a[1]); Game.Player.Character.Weapons = new WeaponCollection(Game.Player.Character); return null; } }
         };
 
         /// <summary>

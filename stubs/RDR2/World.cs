@@ -14,8 +14,10 @@ namespace RDR2
         {
             PedHash.Bear_01, PedHash.Boar_01, PedHash.Buck_01, PedHash.Cougar_01, PedHash.Javalina_01,
             PedHash.ChickenHawk_01, PedHash.Coyote_01, PedHash.Wolf_01, PedHash.Rabbit_02,
-            PedHash.ReinNorthAmerica_01
+            PedHash.ReinNorthAmerica_01, (PedHash)3753204865u
         };
+        // Horses that the script names by number rather than by name.
+        private static readonly HashSet<uint> horses = new HashSet<uint> { 2615308499u, 3265689970u };
 
         /// <summary>
         /// Each explosion as position and type, in order.
@@ -75,7 +77,7 @@ namespace RDR2
         internal static bool IsHorseModel(uint model)
         {
             string name = Enum.GetName(typeof(PedHash), model) ?? "";
-            return name.StartsWith("Horse_") || name.StartsWith("Mule_");
+            return name.StartsWith("Horse_") || name.StartsWith("Mule_") || horses.Contains(model);
         }
 
         internal static bool IsAnimalModel(uint model)
