@@ -27,6 +27,7 @@ namespace ExampleScript.Tests
         private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 58430);
         private readonly List<byte> pending = new List<byte>();
         private Socket app;
+        private bool dropped;
         private int nextId = 1;
 
         public Main Script { get; private set; }
@@ -52,6 +53,7 @@ namespace ExampleScript.Tests
             int shown = Screen.Subtitles.Count(s => s == "Crowd Control Connected");
             TickUntil(() => listener.Pending());
             app = listener.AcceptSocket();
+            dropped = false;
             TickUntil(() => Screen.Subtitles.Count(s => s == "Crowd Control Connected") > shown);
         }
 
@@ -61,6 +63,7 @@ namespace ExampleScript.Tests
         public void Drop()
         {
             app.Close();
+            dropped = true;
         }
 
         public bool AppSocketClosedByScript()
@@ -105,11 +108,16 @@ namespace ExampleScript.Tests
             }
         }
 
+        public void SendRaw(byte[] bytes)
+        {
+            app.Send(bytes);
+        }
+
         public int Send(string code, int quantity = 1, int duration = 0)
         {
             int id = nextId++;
             var request = new JObject { ["id"] = id, ["code"] = code, ["viewer"] = "test", ["type"] = 1, ["quantity"] = quantity, ["duration"] = duration, ["message"] = "" };
-            app.Send(Encoding.UTF8.GetBytes(request.ToString() + "\0"));
+            SendRaw(Encoding.UTF8.GetBytes(request.ToString() + "\0"));
             return id;
         }
 
@@ -149,6 +157,8 @@ namespace ExampleScript.Tests
         /// </summary>
         public void Reset()
         {
+            if (dropped)
+                Accept();
             Game.IsPaused = Game.IsLoading = Game.InMission = Game.IsMissionActive = false;
             Game.FPS = 60f;
             Tick();
@@ -169,6 +179,8 @@ namespace ExampleScript.Tests
                 vehicle.Delete();
             Main.nspawns.Clear();
             Main.vspawns.Clear();
+            for (int core = 0; core < 3; core++)
+                Function.Call(Hash.SET_ATTRIBUTE_CORE_VALUE, player.Handle, core, 50);
             Function.Results.Clear();
             Function.Calls.Clear();
             World.Explosions.Clear();
