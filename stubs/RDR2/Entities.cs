@@ -89,7 +89,7 @@ namespace RDR2
         public Ped CurrentMount { get; set; }
         public bool IsInVehicle => CurrentVehicle != null;
         public bool IsOnMount => CurrentMount != null;
-        public bool IsGettingIntoAVehicle { get; set; }
+        public bool IsGettingIntoAVehicle => false;
         public bool IsPlayer => this == Game.Player.Character;
         public bool IsHuman => !World.IsAnimalModel(ModelHash);
         public RelationshipGroup RelationshipGroup { get; } = new RelationshipGroup();
