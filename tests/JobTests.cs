@@ -215,9 +215,13 @@ namespace ExampleScript.Tests
             Vehicle own = World.CreateVehicle(VehicleHash.Surrey01, new Vector3(), 0f), away = World.CreateVehicle(VehicleHash.T20, new Vector3(10f, 0f, 0f), 0f);
             Player.CurrentVehicle = own;
             away.Health = 0;
+            own.Health = 500;
             foreach (string code in new[] { "killpcar", "killcars", "launchcars", "repaircars", "launchcar", "killcar", "repairpcar", "bailcar" })
                 Assert.Equal(STATUS_SUCCESS, App.Request(code));
             Assert.Equal(own.Position, World.Explosions[0].Item1);
+            Assert.Equal(3, World.Explosions.Count);
+            Assert.All(World.Explosions.Skip(1), e => Assert.True(e.Item1.DistanceTo(own.Position) >= 4f));
+            Assert.Equal(1000, own.Health);
             Assert.Equal(20f, away.Velocity.Z);
             Assert.False(away.IsDead);
             Assert.Equal(0f, own.Velocity.Z);

@@ -284,9 +284,9 @@ namespace ExampleScript.Tests
         {
         }
 
-        private int StartAnimal()
+        private int StartAnimal(int duration = 3000)
         {
-            int id = App.Send("model_animal", 1, 3000);
+            int id = App.Send("model_animal", 1, duration);
             App.TickUntil(() => App.Replies(id).Count > 0);
             App.Tick();
             Assert.False(Player.IsHuman);
@@ -335,11 +335,11 @@ namespace ExampleScript.Tests
         public void The_player_model_comes_back_when_the_app_goes_away_and_the_weapons_when_the_timer_ends()
         {
             Player.Weapons.Give(WeaponHash.Revolver, 30);
-            int id = StartAnimal();
+            StartAnimal(60000);
             App.Drop();
             App.TickUntil(() => Player.IsHuman);
-            Assert.DoesNotContain(STATUS_FINISHED, App.Statuses(id));
-            App.TickUntil(() => Player.Weapons.HasWeapon(WeaponHash.Revolver));
+            Assert.False(Player.Weapons.HasWeapon(WeaponHash.Revolver));
+            App.Tick(3600);
             Assert.Equal(30, Player.Weapons[(uint)WeaponHash.Revolver].Ammo);
         }
     }
