@@ -1,6 +1,5 @@
 // Stand-in for the game's script library: the entities of the game world, with the properties
 // and calls that the script uses. Every change is reported as a line on standard output.
-using System;
 using RDR2.Math;
 
 namespace RDR2
