@@ -2340,7 +2340,6 @@ namespace ExampleScript
                             }
                             World.AddExplosion(v.Position, 3, 0.5f, 0.5f);
                             status = CrowdControl.CrowdResponse.Status.STATUS_SUCCESS;
-                            break;
                         }
                     }
                 }

@@ -211,15 +211,17 @@ namespace ExampleScript.Tests
             foreach (string code in new[] { "spawncar", "spawnballoon", "spawntrain" })
                 Assert.Equal(STATUS_SUCCESS, App.Request(code));
             Assert.Equal(3, World.GetAllVehicles().Length);
-            Assert.Equal(3f, World.GetAllVehicles()[0].Position.DistanceTo(Player.Position), 3);
+            Vehicle[] spawned = World.GetAllVehicles();
+            Assert.Equal(3f, spawned[0].Position.DistanceTo(Player.Position), 3);
             Vehicle own = World.CreateVehicle(VehicleHash.Surrey01, new Vector3(), 0f), away = World.CreateVehicle(VehicleHash.T20, new Vector3(10f, 0f, 0f), 0f);
             Player.CurrentVehicle = own;
             away.Health = 0;
             own.Health = 500;
             foreach (string code in new[] { "killpcar", "killcars", "launchcars", "repaircars", "launchcar", "killcar", "repairpcar", "bailcar" })
                 Assert.Equal(STATUS_SUCCESS, App.Request(code));
-            Assert.Equal(own.Position, World.Explosions[0].Item1);
-            Assert.Equal(3, World.Explosions.Count);
+            // killcars sets off one explosion at each vehicle 4 units away or more, the balloon and the train.
+            Assert.Equal(new[] { own.Position, spawned[1].Position, spawned[2].Position }, World.Explosions.Take(3).Select(e => e.Item1));
+            Assert.Equal(4, World.Explosions.Count);
             Assert.All(World.Explosions.Skip(1), e => Assert.True(e.Item1.DistanceTo(own.Position) >= 4f));
             Assert.Equal(1000, own.Health);
             Assert.Equal(20f, away.Velocity.Z);
