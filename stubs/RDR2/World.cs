@@ -54,7 +54,8 @@ namespace RDR2
         public static void AddExplosion(Vector3 position, int type, float radius, float cameraShake)
         {
             Explosions.Add(Tuple.Create(position, type));
-            Game.Report("explosion type " + type + " at " + position);
+            // Numbered, so that two explosions at one place still show as two lines.
+            Game.Report("explosion " + Explosions.Count + " type " + type + " at " + position);
         }
 
         internal static void Remove(Entity entity)
