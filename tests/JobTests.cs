@@ -210,8 +210,8 @@ namespace ExampleScript.Tests
         {
             foreach (string code in new[] { "spawncar", "spawnballoon", "spawntrain" })
                 Assert.Equal(STATUS_SUCCESS, App.Request(code));
-            Assert.Equal(3, World.GetAllVehicles().Length);
             Vehicle[] spawned = World.GetAllVehicles();
+            Assert.Equal(3, spawned.Length);
             Assert.Equal(3f, spawned[0].Position.DistanceTo(Player.Position), 3);
             Vehicle own = World.CreateVehicle(VehicleHash.Surrey01, new Vector3(), 0f), away = World.CreateVehicle(VehicleHash.T20, new Vector3(10f, 0f, 0f), 0f);
             Player.CurrentVehicle = own;
