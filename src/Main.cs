@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Text;
 using RDR2;
 using RDR2.Native;
 using RDR2.UI;
@@ -62,8 +63,8 @@ namespace ExampleScript
         /// </summary>
         public struct ScriptedSpeechParams
         {
-            public unsafe char* speechName;
-            public unsafe char* voiceName;
+            public unsafe byte* speechName;
+            public unsafe byte* voiceName;
             public Int64 variation;
             public UInt64 speechParamHash;
             public UInt64 listenerPed;
@@ -2033,10 +2034,10 @@ namespace ExampleScript
             string message = "";
 
             Screen.PrintSubtitle($"{sizeof(char*)} {sizeof(UInt32)}");
-            // Both strings are pinned so the pointers stored in Params stay valid during the
-            // native call.
-            fixed (char* speechName = "ALERT_POSSIBLE_SUSPECT_MALE_01")
-            fixed (char* voiceName = "0405_U_M_M_RhdSheriff_01")
+            // The native reads narrow, NUL-terminated C strings. Both are pinned so the pointers
+            // stored in Params stay valid during the native call.
+            fixed (byte* speechName = Encoding.ASCII.GetBytes("ALERT_POSSIBLE_SUSPECT_MALE_01\0"))
+            fixed (byte* voiceName = Encoding.ASCII.GetBytes("0405_U_M_M_RhdSheriff_01\0"))
             {
                  ScriptedSpeechParams Params = new ScriptedSpeechParams()
                  {

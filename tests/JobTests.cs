@@ -331,6 +331,7 @@ namespace ExampleScript.Tests
             Assert.Contains("X: 1 Y: 2 Z: 3", Screen.Subtitles);
             Assert.Equal(STATUS_SUCCESS, App.Request("voice"));
             Assert.Single(App.Calls(Hash.ADD_PED_SCRIPTED_SPEECH));
+            Assert.Equal("ALERT_POSSIBLE_SUSPECT_MALE_01 0405_U_M_M_RhdSheriff_01", Player.Speech);
         }
     }
 }

@@ -78,6 +78,8 @@ namespace RDR2
 
     public class Ped : Entity
     {
+        private string speech;
+
         internal Ped(PedHash model, Vector3 position, float heading, int maxHealth) : base((uint)model, position, heading, maxHealth)
         {
             Weapons = new WeaponCollection(this);
@@ -94,6 +96,15 @@ namespace RDR2
         public RelationshipGroup RelationshipGroup { get; } = new RelationshipGroup();
         public WeaponCollection Weapons { get; internal set; }
         public Tasks Task { get; }
+
+        /// <summary>
+        /// The speech name and voice name of the last scripted speech, as the game read them.
+        /// </summary>
+        public string Speech
+        {
+            get { return speech; }
+            internal set { speech = value; Game.Report(this + " says " + value); }
+        }
 
         /// <summary>
         /// A seated ped goes where its vehicle or mount goes.

@@ -79,6 +79,9 @@ namespace RDR2.Native
             { Hash.GET_AMMO_IN_CLIP, a => { Weapon w = WeaponAt(a, 2); if (w != null) Marshal.WriteInt32((IntPtr)a[1], w.AmmoInClip); return w != null; } },
             { Hash.REMOVE_AMMO_IN_CLIP, a => { Weapon w = (EntityAt(a) as Ped)?.Weapons.Current; if (w != null) w.Ammo = System.Math.Max(0, w.Ammo - Convert.ToInt32(a[2])); return null; } },
             { Hash.RESURRECT_PED, a => EntityAt(a).Health = EntityAt(a).MaxHealth },
+            // As the game does, reads the speech and voice names at the start of the params as
+            // narrow, NUL-terminated strings.
+            { Hash.ADD_PED_SCRIPTED_SPEECH, a => ((Ped)EntityAt(a)).Speech = Marshal.PtrToStringAnsi(Marshal.ReadIntPtr((IntPtr)a[1])) + " " + Marshal.PtrToStringAnsi(Marshal.ReadIntPtr((IntPtr)a[1], IntPtr.Size)) },
             // As in the game, the player in a new model carries none of the old one's weapons.
             { Hash.SET_PLAYER_MODEL, a => { Game.Player.Character.ModelHash = Convert.ToUInt32(a[1]); Game.Player.Character.Weapons = new WeaponCollection(Game.Player.Character); return null; } }
         };
