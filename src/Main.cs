@@ -1622,7 +1622,7 @@ namespace ExampleScript
 
         public static CrowdControl.CrowdResponse ChangeModel(CrowdControl.ControlClient client, CrowdControl.CrowdRequest req)
         {
-            var status = CrowdControl.CrowdResponse.Status.STATUS_SUCCESS;
+            var status = CrowdControl.CrowdResponse.Status.STATUS_RUNNING;
             string message = "";
 
             PedHash[] arthurs ={
